@@ -86,7 +86,7 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 		private double dRay2UpPrice = 0.0;
 		
 		private double dRay1DownPrice = 0.0;
-		private double dRay2DownPrice = 0.0;
+		private double dRay2DownPrice = double.MaxValue; // no earlier swing low yet, so the first one draws no ray
 		
 		private DateTime tRay1UpTime;
 		private DateTime tRay2UpTime;
