@@ -117,13 +117,15 @@ namespace NinjaTrader.NinjaScript.Indicators
 			Sounds.Add(new KeyValuePair<int, string>(PrimaryBar(), soundFile));
 		}
 
-		public EMA EMA(int period) { return Cached(bars => new EMA(bars, period), period); }
+		public EMA EMA(int period) { return Cached(BarsArray[0], bars => new EMA(bars, period), period); }
 
-		public CCI CCI(int period) { return Cached(bars => new CCI(bars, period), period); }
+		public CCI CCI(int period) { return CCI(BarsArray[0], period); }
 
-		public ATR ATR(int period) { return Cached(bars => new ATR(bars, period), period); }
+		public CCI CCI(Bars input, int period) { return Cached(input, bars => new CCI(bars, period), period); }
 
-		public MACD MACD(int fast, int slow, int smooth) { return Cached(bars => new MACD(bars, fast, slow), fast, slow, smooth); }
+		public ATR ATR(int period) { return Cached(BarsArray[0], bars => new ATR(bars, period), period); }
+
+		public MACD MACD(int fast, int slow, int smooth) { return Cached(BarsArray[0], bars => new MACD(bars, fast, slow), fast, slow, smooth); }
 
 		internal void SetState(State state)
 		{
@@ -139,13 +141,14 @@ namespace NinjaTrader.NinjaScript.Indicators
 
 		private int PrimaryBar() { return BarsArray[0].CurrentBar; }
 
-		/// <summary>One instance per indicator type, bars in progress and parameters.</summary>
-		private T Cached<T>(Func<Bars, T> create, params int[] parameters) where T : SystemIndicator
+		/// <summary>One instance per indicator type, input bars and parameters; without an input the
+		/// primary bars are read, whichever bars are in progress.</summary>
+		private T Cached<T>(Bars input, Func<Bars, T> create, params int[] parameters) where T : SystemIndicator
 		{
-			string key = typeof(T).Name + " " + BarsInProgress + " " + string.Join(",", parameters);
+			string key = typeof(T).Name + " " + BarsArray.IndexOf(input) + " " + string.Join(",", parameters);
 			SystemIndicator found;
 			if (!systemIndicators.TryGetValue(key, out found))
-				systemIndicators[key] = found = create(Bars);
+				systemIndicators[key] = found = create(input);
 			return (T)found;
 		}
 	}
