@@ -388,11 +388,14 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 			// up
 			if (sCCI[0] > 0)
             {
-				if (sCCI[0] >= 100 && DisplayBarColor)
+				if (sCCI[0] >= 100)
                 {
 					nBarCount++;
 					
-					BarBrushes[0] = eBuyColor;
+					if (DisplayBarColor)
+					{
+						BarBrushes[0] = eBuyColor;
+					}
 					
 					// nBarCount is 1 only on the first bar of a run beyond ±100, so the marker and
 					// zone box are drawn once per run.
@@ -418,9 +421,12 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
                        bUpSolid2 = true;
                     } 
 	 	         }
-                 else if (DisplayBarColor)
+                 else
                  {
-                 	BarBrushes[0] = eLowEnergyColor;
+                 	if (DisplayBarColor)
+                 	{
+                 		BarBrushes[0] = eLowEnergyColor;
+                 	}
                     nBarCount = 0;
 
 	 			    // Runs once an energetic run ends on a low-energy bar; the dot and the
@@ -431,7 +437,10 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 						{
 							Draw.Dot(this, "pUpDot" + CurrentBar.ToString(), false, 1, High[1], pUptrendCandleColor);
 						}
-						BarBrushes[1] = pUptrendCandleColor;
+						if (DisplayBarColor)
+						{
+							BarBrushes[1] = pUptrendCandleColor;
+						}
 						
 						dRay1UpPrice = High[1];
 						tRay1UpTime = Time[1];
@@ -544,10 +553,13 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 			// ***************************** 
 			else
 			{
-				if (sCCI[0] <= -100 && DisplayBarColor)
+				if (sCCI[0] <= -100)
                 {
 					nBarCount++;
-					 BarBrushes[0] = eSellColor;
+					if (DisplayBarColor)
+					{
+						BarBrushes[0] = eSellColor;
+					}
 					
 					if(nBarCount == 1 && DisplayMarker)
                     {
@@ -571,9 +583,12 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
                        bDownSolid2 = true;
                     }
 	 			 }
-				 else if (DisplayBarColor)
+				 else
                  {
-                 	BarBrushes[0] = eLowEnergyColor;
+                 	if (DisplayBarColor)
+                 	{
+                 		BarBrushes[0] = eLowEnergyColor;
+                 	}
                      nBarCount = 0;
 
 	 			    if (bDownSolid2 && bDownSolid1)
@@ -582,7 +597,10 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 						{
 							Draw.Dot(this, "DndSid" + CurrentBar.ToString(), false, 1, Low[1], pDowntrendCandleColor);
 						}
-						BarBrushes[1] = pDowntrendCandleColor;
+						if (DisplayBarColor)
+						{
+							BarBrushes[1] = pDowntrendCandleColor;
+						}
 						
 						dRay1DownPrice = Low[1];
 						tRay1DownTime = Time[1];
@@ -677,17 +695,17 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 			}
 		}
 		
-		// Runs for the 10-minute series. Arrows mark CCI(20) below -300 (up arrow) or above 300
+		// Runs for the 10-minute series. Arrows mark its CCI(20) below -300 (up arrow) or above 300
 		// (down arrow) at that series' bar time.
 		if(BarsInProgress == 1 && DisplayArrow)
 		{
-			if(CCI(20)[0] < -300)
+			if(CCI(BarsArray[1], 20)[0] < -300)
 			{
-				Draw.ArrowUp(this, CurrentBar.ToString(), false,Time[0], Low[0], Brushes.Green);
+				Draw.ArrowUp(this, "ArrowUp" + CurrentBar.ToString(), false,Time[0], Low[0], Brushes.Green);
 			}
-			if(CCI(20)[0] > 300)
+			if(CCI(BarsArray[1], 20)[0] > 300)
 			{
-				Draw.ArrowDown(this, CurrentBar.ToString(), false, Time[0],High[0], Brushes.Red);
+				Draw.ArrowDown(this, "ArrowDown" + CurrentBar.ToString(), false, Time[0],High[0], Brushes.Red);
 			}
 		}
 		}

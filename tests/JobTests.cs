@@ -18,13 +18,13 @@ public class JobTests
 	static readonly double[] UpSwings = { 100, 100, 100, 100, 100, 100, 100, 100, 102, 104, 104.2, 103, 102, 101, 101, 101, 102.5, 103.5, 103.6, 103, 102 };
 	static readonly double[] DownSwings = UpSwings.Select(c => 200 - c).ToArray();
 
-	static ABC123siCITHRU Run(double[] closes, Action<ABC123siCITHRU> settings = null, int minutes = 1)
+	static ABC123siCITHRU Run(double[] closes, Action<ABC123siCITHRU> settings = null)
 	{
 		return Run(closes.Select((c, i) =>
 		{
 			double open = i == 0 ? c : closes[i - 1];
 			return string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-dd HH:mm},{1},{2},{3},{4}",
-				new DateTime(2026, 1, 5, 9, 31, 0).AddMinutes(minutes * i), open, Math.Max(open, c) + 0.2, Math.Min(open, c) - 0.2, c);
+				new DateTime(2026, 1, 5, 9, 31, 0).AddMinutes(i), open, Math.Max(open, c) + 0.2, Math.Min(open, c) - 0.2, c);
 		}), settings);
 	}
 
@@ -113,6 +113,10 @@ public class JobTests
 		Assert.Equal("bar 11 @ 104.4", Anchors(ind.DrawObjects["pUpDot12"]));
 		Assert.Same(ind.UptrendCandleColor, ind.BarBrushes.GetValueAt(11));
 		Assert.Equal("2026-01-05 09:42 @ 104.4 to 2026-01-05 09:49 @ 103.8", Anchors(ind.DrawObjects["dRayUp1"]));
+
+		ABC123siCITHRU uncoloured = Run(UpSwings, s => s.DisplayBarColor = false);
+		Assert.Equal(new[] { "bRect8", "pUpDot12", "dRayUp1" }, new[] { "bRect8", "pUpDot12", "dRayUp1" }.Where(uncoloured.DrawObjects.ContainsKey));
+		Assert.All(Enumerable.Range(0, UpSwings.Length), i => Assert.Null(uncoloured.BarBrushes.GetValueAt(i)));
 	}
 
 	[Fact]
@@ -156,13 +160,15 @@ public class JobTests
 	[Fact]
 	public void ExtremeArrows_MarkTenMinuteCciBeyond300()
 	{
-		ABC123siCITHRU spike = Run(Enumerable.Repeat(100.0, 11).Concat(new[] { 103.0 }).ToArray(), minutes: 10);
-		ABC123siCITHRU drop = Run(Enumerable.Repeat(100.0, 11).Concat(new[] { 97.0 }).ToArray(), minutes: 10);
+		// The jump is sharp for the twelfth 10-minute bar, but CCI(20) of the one-minute bars has
+		// settled by its last minute.
+		ABC123siCITHRU spike = Run(Enumerable.Repeat(100.0, 110).Concat(Enumerable.Repeat(103.0, 10)).ToArray());
+		ABC123siCITHRU drop = Run(Enumerable.Repeat(100.0, 110).Concat(Enumerable.Repeat(97.0, 10)).ToArray());
 
-		Assert.Equal("ArrowDown", spike.DrawObjects["11"].Kind);
-		Assert.Equal("2026-01-05 11:30 @ 103.2", Anchors(spike.DrawObjects["11"]));
-		Assert.Equal("ArrowUp", drop.DrawObjects["11"].Kind);
-		Assert.Equal("2026-01-05 11:30 @ 96.8", Anchors(drop.DrawObjects["11"]));
+		Assert.Equal("ArrowDown", spike.DrawObjects["ArrowDown11"].Kind);
+		Assert.Equal("2026-01-05 11:30 @ 103.2", Anchors(spike.DrawObjects["ArrowDown11"]));
+		Assert.Equal("ArrowUp", drop.DrawObjects["ArrowUp11"].Kind);
+		Assert.Equal("2026-01-05 11:30 @ 96.8", Anchors(drop.DrawObjects["ArrowUp11"]));
 	}
 
 	[Fact]
