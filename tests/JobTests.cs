@@ -115,7 +115,7 @@ public class JobTests
 		Assert.Equal("2026-01-05 09:42 @ 104.4 to 2026-01-05 09:49 @ 103.8", Anchors(ind.DrawObjects["dRayUp1"]));
 
 		ABC123siCITHRU uncoloured = Run(UpSwings, s => s.DisplayBarColor = false);
-		Assert.Equal(new[] { "bRect8", "pUpDot12", "dRayUp1" }, new[] { "bRect8", "pUpDot12", "dRayUp1" }.Where(uncoloured.DrawObjects.ContainsKey));
+		Assert.All(new[] { "bRect8", "pUpDot12", "dRayUp1" }, tag => Assert.Contains(tag, uncoloured.DrawObjects.Keys));
 		Assert.All(Enumerable.Range(0, UpSwings.Length), i => Assert.Null(uncoloured.BarBrushes.GetValueAt(i)));
 	}
 
