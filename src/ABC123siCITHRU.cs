@@ -106,7 +106,7 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 		bool bDownSolid0 = false;
 		
 		bool bUpSlopeActivated = false;
-		bool bDownSLopeActivated = false;
+		bool bDownSlopeActivated = false;
 		
 		int nRayUp1X = 0;
 		double dRayUp1Y = 0.0;
@@ -227,7 +227,7 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 				
 				// ***************************** 
 				// Downward imbalance Ray and Dot
-				if (bDownSLopeActivated && CurrentBar > 5)
+				if (bDownSlopeActivated && CurrentBar > 5)
                 {
 					DrawPoint(nRayDown1X, dRayDown1Y, dSlopeRate, 1);
 					
@@ -467,7 +467,7 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 							// Only one direction stays active at a time; the down branch clears
 							// this flag again.
 							bUpSlopeActivated = true;
-							bDownSLopeActivated = false;
+							bDownSlopeActivated = false;
 					
 							nSoundCount++;
 						}
@@ -624,7 +624,7 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 							
 							dSlopeRate = SetSlope(nRayDown1X, dRayDown1Y, nRayDown2X, dRayDown2Y);
 							
-							bDownSLopeActivated = true;
+							bDownSlopeActivated = true;
 							bUpSlopeActivated = false;
 					
 							nSoundCount++;
