@@ -55,8 +55,8 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 		private bool bTopImbalance = false;
 		private bool bBottomImbalance = false;	
 		
-		private double bBottomImbalancesize = 0.0;
-		private double bTopImbalancesize = 0.0;
+		private double dBottomImbalanceSize = 0.0;
+		private double dTopImbalanceSize = 0.0;
 		
 		private Brush eImbalanceUp = Brushes.Ivory;
 		private Brush eDownImbalance = Brushes.Gray;
@@ -324,8 +324,8 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 						 bTopImbalance = false;
 					}								
 					
-					bTopImbalancesize = Low[2] - High[0];
-					if(bTopImbalance && bTopImbalancesize > 0)
+					dTopImbalanceSize = Low[2] - High[0];
+					if(bTopImbalance && dTopImbalanceSize > 0)
 					{
 						Draw.Rectangle(this, CurrentBar.ToString(), false,1, Low[2],0, High[0], eDownImbalance, eDownImbalance, nImbalanceOpacity);
 					}
@@ -343,8 +343,8 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 					
 					// A bottom gap is measured the other way round: bar 0's low above bar 2's
 					// high. Example: High[2] = 100, Low[0] = 102 gives a size of 2.
-					bBottomImbalancesize = Low[0] - High[2];
-					if(bBottomImbalance && bBottomImbalancesize > 0)
+					dBottomImbalanceSize = Low[0] - High[2];
+					if(bBottomImbalance && dBottomImbalanceSize > 0)
 					{
 						Draw.Rectangle(this, CurrentBar.ToString(), false, 1, Low[0], 0, High[2], eImbalanceUp, eImbalanceUp, nImbalanceOpacity);
 					}
