@@ -205,7 +205,7 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 						Brush brushBack = BackBrush.Clone();
 			
 						// Opacity is given as a percentage. Example: 5 becomes 0.05.
-						brushBack.Opacity = (double)((double)nBackgroundOpacity / 100.0); 
+						brushBack.Opacity = nBackgroundOpacity / 100.0;
 			
 						brushBack.Freeze(); 
 			
@@ -237,7 +237,7 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 			
 						Brush brushBack = BackBrush.Clone();
 			
-						brushBack.Opacity = (double)((double)nBackgroundOpacity / 100.0); 
+						brushBack.Opacity = nBackgroundOpacity / 100.0;
 			
 						brushBack.Freeze(); 
 			
@@ -512,7 +512,7 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 				
 						Brush brushBack = BackBrush.Clone();
 			
-						brushBack.Opacity = (double)((double)nBackgroundOpacity / 100.0); 
+						brushBack.Opacity = nBackgroundOpacity / 100.0;
 			
 						brushBack.Freeze(); 
 			
@@ -524,7 +524,7 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 					
 						Brush brushBack = BackBrush.Clone();
 			
-						brushBack.Opacity = (double)((double)nBackgroundOpacity / 100.0); 
+						brushBack.Opacity = nBackgroundOpacity / 100.0;
 			
 						brushBack.Freeze(); 
 			
@@ -539,7 +539,7 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 			
 						Brush brushBack = BackBrush.Clone();
 			
-						brushBack.Opacity = (double)((double)nBackgroundOpacity / 100.0); 
+						brushBack.Opacity = nBackgroundOpacity / 100.0;
 			
 						brushBack.Freeze(); 
 			
@@ -658,7 +658,7 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 						
 						Brush brushBack = BackBrush.Clone();
 			
-						brushBack.Opacity = (double)((double)nBackgroundOpacity / 100.0); 
+						brushBack.Opacity = nBackgroundOpacity / 100.0;
 			
 						brushBack.Freeze(); 
 			
@@ -669,7 +669,7 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 						BackBrush = eFadeBackground;
            				Brush brushBack = BackBrush.Clone();
 			
-						brushBack.Opacity = (double)((double)nBackgroundOpacity / 100.0); 
+						brushBack.Opacity = nBackgroundOpacity / 100.0;
 			
 						brushBack.Freeze(); 
 			
@@ -684,7 +684,7 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 			
 						Brush brushBack = BackBrush.Clone();
 			
-						brushBack.Opacity = (double)((double)nBackgroundOpacity / 100.0); 
+						brushBack.Opacity = nBackgroundOpacity / 100.0;
 			
 						brushBack.Freeze(); 
 			
