@@ -710,21 +710,19 @@ namespace NinjaTrader.NinjaScript.Indicators.OBVIVAN
 		}
 		}
 		
-		public double SetSlope(int nRayUp1X, double dRayUp1Y, int nRayUp2X, double dRayUp2Y)
+		public double SetSlope(int nX1, double dY1, int nX2, double dY2)
         {
 			// Price change per bar between two anchors, with X as bar indices. Example: (98 - 100)
 			// / (60 - 50) = -0.2.
-			double dSlopeRate = (dRayUp2Y - dRayUp1Y ) / (nRayUp2X - nRayUp1X);
-			
-			return (dSlopeRate);
+			return (dY2 - dY1) / (nX2 - nX1);
 		}
 
-		public void DrawPoint(int nRayUp1X, double dRay1UpY, double dSlopeRate, int nDirection)
+		public void DrawPoint(int nStartX, double dStartY, double dSlopeRate, int nDirection)
         {
 			// Extends the ray line to the current bar: start price plus slope times the bars
 			// elapsed since the ray's first anchor. Example: start 100 at bar 50, slope -0.5,
 			// CurrentBar 56 gives 97.
-			double dCandlePointY = (dRay1UpY + (dSlopeRate * (CurrentBar - nRayUp1X)));
+			double dCandlePointY = (dStartY + (dSlopeRate * (CurrentBar - nStartX)));
 						
 			if(DisplayEntry)
 			{
